@@ -544,10 +544,10 @@ namespace MetaSearch.Search_Literature
         {
             try
             {
-                bool listExists = SPManagerLib.SharepointManager.ListExists(SPContext.Current.Web, "Bookmarks");
+                bool listExists = SELinks.SharepointManager.ListExists(SPContext.Current.Web, "Bookmarks");
                 if (!listExists)
                 {
-                    SPManagerLib.SharepointManager.CreateNewList("Bookmarks", "Bookmarks List", SPListTemplateType.GenericList);
+                    SELinks.SharepointManager.CreateNewList("Bookmarks", "Bookmarks List", SPListTemplateType.GenericList);
                 }
 
                 using (SPSite site = new SPSite(SPContext.Current.Web.Url))
@@ -585,10 +585,10 @@ namespace MetaSearch.Search_Literature
         {
             try
             {
-                bool listExists = SPManagerLib.SharepointManager.ListExists(SPContext.Current.Web, "Saved Queries");
+                bool listExists = SELinks.SharepointManager.ListExists(SPContext.Current.Web, "Saved Queries");
                 if (!listExists)
                 {
-                    SPManagerLib.SharepointManager.CreateNewList("Saved Queries", "Saved List", SPListTemplateType.GenericList);
+                    SELinks.SharepointManager.CreateNewList("Saved Queries", "Saved List", SPListTemplateType.GenericList);
                 }
 
                 using (SPSite site = new SPSite(SPContext.Current.Web.Url))

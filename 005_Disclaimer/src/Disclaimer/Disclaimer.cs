@@ -7,8 +7,6 @@ namespace Disclaimer.Disclaimer
     using Microsoft.SharePoint.WebControls;
     using Microsoft.SharePoint.WebPartPages;
 
-    [ToolboxItem(false)]
-
     public partial class Disclaimer : System.Web.UI.WebControls.WebParts.WebPart
     {
        /// <summary>

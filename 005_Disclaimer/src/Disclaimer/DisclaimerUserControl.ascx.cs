@@ -68,12 +68,12 @@ namespace Disclaimer.Disclaimer
             try
             {
                 bool isList;
-                SPWeb oWeb = Disclaimer.Layouts.Disclaimer.SharepointManager.GetCurrentWeb();
-                isList = Disclaimer.Layouts.Disclaimer.SharepointManager.ListExists(oWeb, strList);
+                SPWeb oWeb = global::Disclaimer.Layouts.Disclaimer.SharepointManager.GetCurrentWeb();
+                isList = global::Disclaimer.Layouts.Disclaimer.SharepointManager.ListExists(oWeb, strList);
                 // The new list's ID is not used; the list is looked up again by title below.
                 if (!isList)
                 {
-                    Guid guidList = Disclaimer.Layouts.Disclaimer.SharepointManager.CreateNewList(strList, strList, SPListTemplateType.GenericList);
+                    Guid guidList = global::Disclaimer.Layouts.Disclaimer.SharepointManager.CreateNewList(strList, strList, SPListTemplateType.GenericList);
                 }
                 using (SPSite siteEditList = oWeb.Site)
                 {

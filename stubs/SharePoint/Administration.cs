@@ -1,0 +1,38 @@
+// Stand-in for SharePoint's web application and its site collections.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Microsoft.SharePoint.Administration
+{
+    public class SPWebApplication
+    {
+        readonly XElement farm;
+
+        internal SPWebApplication(XElement farm) => this.farm = farm;
+
+        public SPSiteCollection Sites => new SPSiteCollection(farm);
+    }
+
+    public class SPSiteCollection : List<SPSite>
+    {
+        readonly XElement farm;
+
+        internal SPSiteCollection(XElement farm) : base(farm.Elements("Site").Select(s => new SPSite(s))) => this.farm = farm;
+
+        /// <summary>The site collections' paths, without the leading slash.</summary>
+        public string[] Names => this.Select(s => SPStore.SitePath(s.El).TrimStart('/')).ToArray();
+
+        public SPSite Add(string siteUrl, string title, string description, uint nLCID, string webTemplate,
+            string ownerLogin, string ownerName, string ownerEmail)
+        {
+            var site = new XElement("Site", new XAttribute("ID", Guid.NewGuid()),
+                new XAttribute("Path", new Uri(new Uri("http://host/"), siteUrl).AbsolutePath),
+                new XAttribute("Title", title), new XAttribute("Owner", ownerLogin));
+            farm.Add(site);
+            SPStore.Save(farm);
+            return new SPSite(site);
+        }
+    }
+}

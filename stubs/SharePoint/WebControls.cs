@@ -1,0 +1,46 @@
+// Stand-in for SharePoint's page helpers and its long-operation wait page.
+using System.Web;
+using System.Web.UI;
+
+namespace Microsoft.SharePoint.Utilities
+{
+    public enum SPRedirectFlags { Default }
+}
+
+namespace Microsoft.SharePoint.WebControls
+{
+    public class SPControl : Control
+    {
+        public static SPWeb GetContextWeb(HttpContext context) => SPContext.Current.Web;
+    }
+
+    public class SPLongOperation
+    {
+        readonly Page page;
+
+        public SPLongOperation(Page page) => this.page = page;
+
+        public string LeadingHTML { get; set; }
+
+        public string TrailingHTML { get; set; }
+
+        /// <summary>Sends the wait page to the browser at once, in place of whatever the response held.</summary>
+        public void Begin()
+        {
+            HttpResponse response = page.Response;
+            response.ClearHeaders();
+            response.Clear();
+            response.Write("<html><body>" + LeadingHTML + TrailingHTML);
+            response.Flush();
+        }
+
+        /// <summary>Sends the browser on to the page in the same response, and ends it.</summary>
+        public void End(string strRedirectPage, Utilities.SPRedirectFlags rgfRedirect, HttpContext context, string queryString)
+        {
+            string url = strRedirectPage + (string.IsNullOrEmpty(queryString) ? "" : "?" + queryString);
+            context.Response.Write("<script type=\"text/javascript\">window.location.replace("
+                + HttpUtility.JavaScriptStringEncode(url, true) + ");</script></body></html>");
+            context.Response.End();
+        }
+    }
+}
