@@ -1,0 +1,11 @@
+<%@ Page Language="C#" %>
+<%@ Register TagPrefix="Part" Namespace="Disclaimer.Disclaimer" Assembly="Disclaimer" %>
+<html>
+<head><title>Disclaimer</title></head>
+<body>
+<form runat="server">
+<asp:ScriptManager runat="server" />
+<WebPartPages:WebPartZone runat="server" ID="Zone"><Part:Disclaimer runat="server" ID="Part" /></WebPartPages:WebPartZone>
+</form>
+</body>
+</html>
