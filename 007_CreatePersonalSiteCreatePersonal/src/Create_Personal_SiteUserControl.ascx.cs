@@ -47,6 +47,7 @@ namespace CreatePersonalSite.Create_Personal_Site
             }
             else
             {
+                UpdateUserProfile();
                 CreatePersonalSite();
             }          
         }

@@ -70,9 +70,9 @@ namespace Microsoft.SharePoint
 
         public SPList GetCatalog(SPListTemplateType typeCatalog)
         {
-            SPListCollection lists = RootWeb.Lists;
-            return lists.FirstOrDefault(l => (int)l.El.Attribute("Template") == (int)typeCatalog)
-                ?? RootWeb.Lists[lists.Add("Solution Gallery", "", typeCatalog)];
+            if (!RootWeb.Lists.Any(l => (int)l.El.Attribute("Template") == (int)typeCatalog))
+                RootWeb.Lists.Add("Solution Gallery", "", typeCatalog);
+            return RootWeb.Lists.First(l => (int)l.El.Attribute("Template") == (int)typeCatalog);
         }
 
         public SPUserSolutionCollection Solutions => new SPUserSolutionCollection(El);

@@ -28,8 +28,9 @@ namespace Microsoft.SharePoint.WebControls
         public void Begin()
         {
             HttpResponse response = page.Response;
-            response.ClearHeaders();
             response.Clear();
+            response.StatusCode = 200;
+            response.RedirectLocation = null;
             response.Write("<html><body>" + LeadingHTML + TrailingHTML);
             response.Flush();
         }
