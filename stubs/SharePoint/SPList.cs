@@ -9,9 +9,9 @@ using System.Xml.Linq;
 
 namespace Microsoft.SharePoint
 {
-    public enum SPListTemplateType { GenericList = 100, DocumentLibrary = 101, SolutionCatalog = 121 }
+    public enum SPListTemplateType { GenericList = 100, SolutionCatalog = 121 }
 
-    public enum SPFieldType { Text, Note, URL, Choice }
+    public enum SPFieldType { Text, Note, URL }
 
     public enum SPAddFieldOptions { Default }
 
@@ -22,8 +22,6 @@ namespace Microsoft.SharePoint
         internal SPListCollection(SPWeb web) : base(web.El.Elements("List").Select(l => SPList.For(web, l))) => this.web = web;
 
         public SPList this[string strListName] => this.First(l => l.Title == strListName);
-
-        public SPList this[Guid uniqueID] => this.First(l => l.ID == uniqueID);
 
         public Guid Add(string title, string description, SPListTemplateType templateType)
         {
@@ -54,8 +52,6 @@ namespace Microsoft.SharePoint
             (int)element.Attribute("Template") == (int)SPListTemplateType.GenericList ? new SPList(web, element) : new SPDocumentLibrary(web, element);
 
         internal string RootUrl => Web.Url + "/" + (string)El.Attribute("Url");
-
-        public Guid ID => (Guid)El.Attribute("ID");
 
         public string Title => (string)El.Attribute("Title");
 
@@ -218,9 +214,9 @@ namespace Microsoft.SharePoint
             Description = comma < 0 ? "" : fieldValue.Substring(comma + 2);
         }
 
-        public string Url { get; set; }
+        public string Url { get; private set; }
 
-        public string Description { get; set; }
+        public string Description { get; private set; }
     }
 
     public class SPView

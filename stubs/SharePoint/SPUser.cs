@@ -55,7 +55,7 @@ namespace Microsoft.SharePoint
     {
         internal SPRoleDefinition(string name) => Name = name;
 
-        public string Name { get; private set; }
+        internal string Name { get; private set; }
     }
 
     public class SPRoleDefinitionCollection
@@ -67,7 +67,7 @@ namespace Microsoft.SharePoint
     {
         public SPRoleAssignment(SPUser principal) => Member = principal;
 
-        public SPUser Member { get; private set; }
+        internal SPUser Member { get; private set; }
 
         public List<SPRoleDefinition> RoleDefinitionBindings { get; } = new List<SPRoleDefinition>();
     }
@@ -109,9 +109,9 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public enum SPFeatureScope { Web, Site }
+    public enum SPFeatureScope { Site }
 
-    public enum SPFeatureDefinitionScope { None, Farm, Site }
+    public enum SPFeatureDefinitionScope { Site }
 
     public class SPFeatureDefinition
     {

@@ -9,7 +9,7 @@ namespace Microsoft.SharePoint.Utilities
 
 namespace Microsoft.SharePoint.WebControls
 {
-    public class SPControl : Control
+    public static class SPControl
     {
         public static SPWeb GetContextWeb(HttpContext context) => SPContext.Current.Web;
     }
