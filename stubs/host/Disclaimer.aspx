@@ -1,3 +1,4 @@
+<%-- Stand-in host page: places one web part in the stand-in zone, as a SharePoint page would. --%>
 <%@ Page Language="C#" %>
 <%@ Register TagPrefix="Part" Namespace="Disclaimer.Disclaimer" Assembly="Disclaimer" %>
 <html>

@@ -1,3 +1,4 @@
+<%-- Stand-in host page: each site collection's home, with links to the part pages. --%>
 <%@ Page Language="C#" %>
 <%@ Import Namespace="Microsoft.SharePoint" %>
 <html>
