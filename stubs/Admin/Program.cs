@@ -66,11 +66,7 @@ namespace Admin
             }
             item.Update();
             foreach (string file in files)
-            {
-                string path = SPStore.FilePath(item.Attachments.UrlPrefix + Path.GetFileName(file));
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.Copy(file, path, true);
-            }
+                SPStore.WriteFile(item.Attachments.UrlPrefix + Path.GetFileName(file), File.ReadAllBytes(file));
             Console.WriteLine("Added item " + item.ID + " to " + list.Title);
         }
     }

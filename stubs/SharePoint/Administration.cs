@@ -28,7 +28,7 @@ namespace Microsoft.SharePoint.Administration
             string ownerLogin, string ownerName, string ownerEmail)
         {
             var site = new XElement("Site", new XAttribute("ID", Guid.NewGuid()),
-                new XAttribute("Path", new Uri(new Uri("http://host/"), siteUrl).AbsolutePath),
+                new XAttribute("Path", SPStore.PathOf(siteUrl)),
                 new XAttribute("Title", title), new XAttribute("Owner", ownerLogin));
             farm.Add(site);
             SPStore.Save(farm);

@@ -109,9 +109,7 @@ namespace Microsoft.SharePoint
         public SPFile Add(string urlOfFile, byte[] file)
         {
             string url = library.RootUrl + "/" + urlOfFile;
-            string path = SPStore.FilePath(url);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, file);
+            SPStore.WriteFile(url, file);
             SPListItem item = library.Items.Add();
             item["Title"] = urlOfFile;
             item["FileLeafRef"] = urlOfFile;

@@ -49,11 +49,23 @@ namespace Microsoft.SharePoint
             }
         }
 
+        /// <summary>The unescaped path of a server-relative or absolute URL.</summary>
+        internal static string PathOf(string url)
+        {
+            return Uri.UnescapeDataString(new Uri(new Uri("http://host/"), url).AbsolutePath);
+        }
+
         /// <summary>The local file behind a server-relative or absolute URL.</summary>
         internal static string FilePath(string url)
         {
-            string path = Uri.UnescapeDataString(new Uri(new Uri("http://host/"), url).AbsolutePath);
-            return Path.Combine(FileName + ".files", path.TrimStart('/'));
+            return Path.Combine(FileName + ".files", PathOf(url).TrimStart('/'));
+        }
+
+        internal static void WriteFile(string url, byte[] content)
+        {
+            string path = FilePath(url);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, content);
         }
 
         internal static string SitePath(XElement site)
@@ -64,7 +76,7 @@ namespace Microsoft.SharePoint
         /// <summary>The site collection whose path is the longest prefix of the URL's path.</summary>
         internal static XElement SiteFor(string url)
         {
-            string path = Uri.UnescapeDataString(new Uri(new Uri("http://host/"), url).AbsolutePath).TrimEnd('/') + "/";
+            string path = PathOf(url).TrimEnd('/') + "/";
             return Farm.Elements("Site")
                 .Where(s => path.StartsWith(SitePath(s) + "/", StringComparison.OrdinalIgnoreCase))
                 .OrderByDescending(s => SitePath(s).Length).First();

@@ -48,14 +48,14 @@ namespace Backend.Tests
             }
         }
 
-        public static string Url(string path) => "http://127.0.0.1:8180" + path;
+        public static string Url(string path) => path.StartsWith("http") ? path : "http://127.0.0.1:8180" + path;
 
         /// <summary>Follows redirects itself, sending the credentials again as a browser does.</summary>
         public string Get(string url, string user = Jo)
         {
             using (var client = new Browser(user))
             {
-                string body = client.DownloadString(url.StartsWith("http") ? url : Url(url));
+                string body = client.DownloadString(Url(url));
                 return client.ResponseHeaders["Location"] == null ? body : Get(client.ResponseHeaders["Location"], user);
             }
         }
@@ -77,7 +77,7 @@ namespace Backend.Tests
                     form[change.Key] = change.Value;
             }
             using (var client = new Browser(user))
-                return Encoding.UTF8.GetString(client.UploadValues(url.StartsWith("http") ? url : Url(url), form));
+                return Encoding.UTF8.GetString(client.UploadValues(Url(url), form));
         }
 
         public XElement Site(string path) => XDocument.Load(ContentFile).Root.Elements("Site").Single(s => (string)s.Attribute("Path") == path);
