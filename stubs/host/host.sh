@@ -85,9 +85,7 @@ NGINX
     done
     echo "Started; sign in with any user name, e.g. 0#.w|corp\\jo.smith, any password:"
     for site in "" /projects/alpha; do
-        for p in default SearchLiterature SELinks SummonSearch Disclaimer ResearchDataStore CreatePersonalSite; do
-            echo "  http://127.0.0.1:$PORT$site/$p.aspx"
-        done
+        for f in "$ROOT"/stubs/host/*.aspx; do echo "  http://127.0.0.1:$PORT$site/${f##*/}"; done
     done
     echo "  http://127.0.0.1:$PORT/_vti_bin/SiteProjectsInfo/ProjectsInfo.svc/ProjectsInfo"
     ;;
