@@ -19,7 +19,8 @@ namespace Backend.Tests
             File.WriteAllText(Path.Combine(dir, "a.txt"), "First line\r\nSecond <line>\r\n");
             File.WriteAllText(Path.Combine(dir, "b.txt"), "Thanks.");
             File.WriteAllText(Path.Combine(dir, "c.pdf"), "%PDF-1.4");
-            host.Run("admin", "add-item", "/", "Disclaimer", "Title=Terms", "--attach", dir + "/a.txt", "--attach", dir + "/b.txt", "--attach", dir + "/c.pdf");
+            File.WriteAllText(Path.Combine(dir, "NOTES"), "Notes");
+            host.Run("admin", "add-item", "/", "Disclaimer", "Title=Terms", "--attach", dir + "/NOTES", "--attach", dir + "/a.txt", "--attach", dir + "/b.txt", "--attach", dir + "/c.pdf");
 
             string page = host.Get("/Disclaimer.aspx");
             Assert.Contains("<div id=\"Part_ctl00_divPageContent\">First line<br/>Second &lt;line&gt;<br/>Thanks.</div>", page);

@@ -35,9 +35,7 @@ namespace Disclaimer.Disclaimer
                 foreach (string attachmentName in item.Attachments)
                 {                   
                     string attachmentPath = item.Attachments.UrlPrefix + attachmentName;
-                    // A name with no dot makes LastIndexOf return -1 and Substring throw, which
-                    // stops the loop for all remaining attachments.
-                    string extension = attachmentName.Substring(attachmentName.LastIndexOf("."));
+                    string extension = Path.GetExtension(attachmentName);
                     if (extension.ToString().ToLower() == ".txt")
                     {
                         SPFile attachments = web.GetFile(attachmentPath);
