@@ -10,8 +10,8 @@
         <asp:ListItem Value="UKPMC" Text="UKPMC" />
       </asp:CheckBoxList>
       <div id="divmessage" runat="server"></div>
-      <asp:LinkButton ID="lnkBingSearch" runat="server" Visible="false" OnClick="lnkBingSearch_Click" />
-      <asp:LinkButton ID="lnkUKPMCSearch" runat="server" Visible="false" OnClick="lnkUKPMCSearch_Click" />
+      <asp:LinkButton ID="lnkBingSearch" runat="server" Text="Bing Search" Visible="false" OnClick="lnkBingSearch_Click" />
+      <asp:LinkButton ID="lnkUKPMCSearch" runat="server" Text="UKPMC Search " Visible="false" OnClick="lnkUKPMCSearch_Click" />
       <asp:Label ID="lblPageText" runat="server" Visible="false" />
       <asp:LinkButton ID="lnkSaveBookmarks" runat="server" Text="Bookmark" Visible="false" OnClick="lnkSaveBookmarks_Click" />
       <asp:Label ID="lblResults" runat="server" />

@@ -26,7 +26,7 @@ namespace Backend.Tests
 
         static string Text(string page, string id) => Regex.Match(page, "id=\"Part_ctl00_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value;
 
-        static bool Enabled(string page, string id) => !Regex.IsMatch(page, "id=\"Part_ctl00_" + id + "\"[^>]*aspNetDisabled");
+        static bool Enabled(string page, string id) => Regex.IsMatch(page, "id=\"Part_ctl00_" + id + "\"(?![^>]*aspNetDisabled)");
 
         static string[] Titles(string page) => Regex.Matches(page, "lblTitle_\\d+\">([^<]*)<").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 
@@ -68,6 +68,8 @@ namespace Backend.Tests
 
             page = host.Get(saved["URL"]);
             Assert.Equal("1-10 of 13", Text(page, "lblPageText"));
+            Assert.Equal("Bing Search", Text(page, "lnkBingSearch"));
+            Assert.Equal("UKPMC Search ", Text(page, "lnkUKPMCSearch"));
             page = host.Post(saved["URL"], page, new Dictionary<string, string>
             {
                 [P + "grdUKPMCSearch$ctl02$chkSearch"] = "on",
