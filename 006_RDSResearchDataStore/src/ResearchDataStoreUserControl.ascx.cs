@@ -54,7 +54,7 @@ namespace RDS.ResearchDataStore
                 {
                     sb.Append(arryUrlCurrent[i].ToString());
                 }
-                strSiteFolderUrl = sb.ToString().Substring(1, sb.Length - 1);
+                strSiteFolderUrl = sb.Length > 0 ? sb.ToString().Substring(1, sb.Length - 1) : string.Empty;
                 // The folder path depends on the name of the server that renders the page, so each
                 // server points at its own folder. The displayed text uses backslashes and the
                 // link uses forward slashes.

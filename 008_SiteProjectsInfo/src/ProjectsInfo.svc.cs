@@ -118,6 +118,7 @@ namespace SiteProjectsInfo
                         }
 
                     }
+                    siteCol.Dispose();
                 }
                 // Append the main root node.
                 XD.AppendChild(projectsNode);

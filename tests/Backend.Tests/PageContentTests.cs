@@ -38,6 +38,8 @@ namespace Backend.Tests
             string machine = Environment.MachineName;
             Assert.Contains("href=\"//rdprojects.example/projects/" + machine + "/alpha\" target=\"_blank\">\\\\rdprojects.example\\projects\\" + machine + "\\alpha</a>",
                 host.Get("/projects/alpha/ResearchDataStore.aspx"));
+            Assert.Contains("href=\"//rdprojects.example/projects/" + machine + "/\" target=\"_blank\">\\\\rdprojects.example\\projects\\" + machine + "\\</a>",
+                host.Get("/ResearchDataStore.aspx"));
         }
     }
 }

@@ -26,33 +26,36 @@ namespace Disclaimer.Disclaimer
             {
                 AddList(); //To make sure list exist, otherwise create list
                 SPSite site = SPContext.Current.Site;
-                SPWeb web = site.OpenWeb();
-                SPList sList = web.Lists[strList];
-                SPListItem item = sList.GetItemById(1);
-                AllFileContent = string.Empty;
-                // Only attachments on the item with ID 1 are read, so the page depends on that
-                // item existing; if it does not, the exception ends the whole load.
-                foreach (string attachmentName in item.Attachments)
-                {                   
-                    string attachmentPath = item.Attachments.UrlPrefix + attachmentName;
-                    string extension = Path.GetExtension(attachmentName);
-                    if (extension.ToString().ToLower() == ".txt")
-                    {
-                        SPFile attachments = web.GetFile(attachmentPath);
-                        Stream stream = attachments.OpenBinaryStream();
-                        StreamReader reader = new StreamReader(stream);
-                        string fileContent = reader.ReadToEnd();
+                using (SPWeb web = site.OpenWeb())
+                {
+                    SPList sList = web.Lists[strList];
+                    SPListItem item = sList.GetItemById(1);
+                    AllFileContent = string.Empty;
+                    // Only attachments on the item with ID 1 are read, so the page depends on that
+                    // item existing; if it does not, the exception ends the whole load.
+                    foreach (string attachmentName in item.Attachments)
+                    {                   
+                        string attachmentPath = item.Attachments.UrlPrefix + attachmentName;
+                        string extension = Path.GetExtension(attachmentName);
+                        if (extension.ToString().ToLower() == ".txt")
+                        {
+                            SPFile attachments = web.GetFile(attachmentPath);
+                            Stream stream = attachments.OpenBinaryStream();
+                            StreamReader reader = new StreamReader(stream);
+                            string fileContent = reader.ReadToEnd();
+                            reader.Close();
 
-                        //To Read carriage return from Txt file
-                        AllFileContent += HttpUtility.HtmlEncode(fileContent).Replace("\r\n", "<br/>");
-                        //Assigned to require div to display on document preview 
-                        divPageContent.InnerHtml = AllFileContent.ToString();
-                    }
-                    else
-                    {
-                        // The message is set per non-.txt attachment, so it can show alongside
-                        // text already added from other files.
-                        lblResults.Text = "Invalid file extension, Please select .txt file."; //If user delete .txt file on SharePoint list
+                            //To Read carriage return from Txt file
+                            AllFileContent += HttpUtility.HtmlEncode(fileContent).Replace("\r\n", "<br/>");
+                            //Assigned to require div to display on document preview 
+                            divPageContent.InnerHtml = AllFileContent.ToString();
+                        }
+                        else
+                        {
+                            // The message is set per non-.txt attachment, so it can show alongside
+                            // text already added from other files.
+                            lblResults.Text = "Invalid file extension, Please select .txt file."; //If user delete .txt file on SharePoint list
+                        }
                     }
                 }
             }
@@ -68,12 +71,13 @@ namespace Disclaimer.Disclaimer
                 bool isList;
                 SPWeb oWeb = global::Disclaimer.Layouts.Disclaimer.SharepointManager.GetCurrentWeb();
                 isList = global::Disclaimer.Layouts.Disclaimer.SharepointManager.ListExists(oWeb, strList);
+                oWeb.Close();
                 // The new list's ID is not used; the list is looked up again by title below.
                 if (!isList)
                 {
                     Guid guidList = global::Disclaimer.Layouts.Disclaimer.SharepointManager.CreateNewList(strList, strList, SPListTemplateType.GenericList);
                 }
-                using (SPSite siteEditList = oWeb.Site)
+                using (SPSite siteEditList = new SPSite(SPContext.Current.Web.Url))
                 {
                     using (SPWeb webList = siteEditList.OpenWeb())
                     {

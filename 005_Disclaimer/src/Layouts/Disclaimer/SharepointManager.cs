@@ -90,8 +90,8 @@ namespace Disclaimer.Layouts.Disclaimer
 
         public static bool WebExists(SPSite site, string webName)
         {
-            // Enumerates every web in the site collection and compares each Name ordinally.
-            return site.AllWebs.Cast<SPWeb>().Any(web => string.Equals(web.Name, webName));
+            // Opens the site collection's webs in turn, compares each Name ordinally and disposes each web.
+            return site.AllWebs.Cast<SPWeb>().Any(web => { using (web) return string.Equals(web.Name, webName); });
         }
 
     }
