@@ -47,8 +47,11 @@ namespace SELinks
         {
             var returnValue = false;
             SPList myList = GetList(listName);
-            if (myList.Fields.GetField(field.InternalName) == null)
+            if (myList != null && !myList.Fields.ContainsField(field.InternalName))
+            {
                 myList.Fields.Add(field);
+                returnValue = true;
+            }
             return returnValue;
         }
 
@@ -72,10 +75,10 @@ namespace SELinks
             SPList oList = oWebsite.Lists["Calendar"];
 
             SPListItem oListItem = oList.Items.Add();
-            oListItem["Location"] = "Location A";
-            oListItem["Start Time"] = DateTime.Now;
-            oListItem["End Time"] = DateTime.Now.AddDays(2);
-            oListItem["Description"] = "Task description goes here";
+            oListItem["Location"] = location;
+            oListItem["Start Time"] = start;
+            oListItem["End Time"] = end;
+            oListItem["Description"] = description;
             oListItem["Title"] = title;
 
             SPUser assignee = oWebsite.SiteUsers.GetByID(oWebsite.CurrentUser.ID);
@@ -94,7 +97,7 @@ namespace SELinks
 
         public static bool WebExists(SPSite site, string webName)
         {
-            return site.AllWebs.Cast<SPWeb>().Any(web => string.Equals(web.Name, webName));
+            return site.AllWebs.Cast<SPWeb>().Any(web => { using (web) return string.Equals(web.Name, webName); });
         }
 
     }

@@ -42,6 +42,7 @@ namespace SELinks.SELinksEventAddGroup
                                 choice.Choices.Add(categ);
                                 choice.Update();
                             }
+                            web.Dispose();
                         }
 
                     });

@@ -48,7 +48,8 @@ namespace SELinks.SE_Links
 
 
                 }
-                using (SPSite site = web.Site)
+                web.Close();
+                using (SPSite site = new SPSite(SPContext.Current.Web.Url))
                 {
                     using (SPWeb thisweb = site.OpenWeb())
                     {
@@ -269,8 +270,8 @@ namespace SELinks.SE_Links
 
 
             
-            linkurl = SPContext.Current.Site.Url + "/Lists/Site Links/NewForm.aspx";
-            manageLinkURL = SPContext.Current.Site.Url + "/Lists/Site Links/AllItems.aspx";
+            linkurl = SPContext.Current.Web.Url + "/Lists/Site Links/NewForm.aspx";
+            manageLinkURL = SPContext.Current.Web.Url + "/Lists/Site Links/AllItems.aspx";
             web.Dispose();
 
             //Passing url to HyperLink in control

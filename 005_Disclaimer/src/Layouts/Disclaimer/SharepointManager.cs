@@ -58,10 +58,12 @@ namespace Disclaimer.Layouts.Disclaimer
         {
             bool isAdded = false;
             SPList currentList = SharepointManager.GetList(listName);
-            // GetList may return null, which makes this line throw; the return value stays false
-            // even when a field is added.
-            if (currentList.Fields.GetField(field.InternalName) == null)
+            // GetList returns null when the list is missing; true only when the field is added.
+            if (currentList != null && !currentList.Fields.ContainsField(field.InternalName))
+            {
                 currentList.Fields.Add(field);
+                isAdded = true;
+            }
 
             return isAdded;
         }
