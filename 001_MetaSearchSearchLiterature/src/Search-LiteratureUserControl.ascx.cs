@@ -292,7 +292,7 @@ namespace MetaSearch.Search_Literature
                     lnkBingSearch.Attributes.Add("style", "font-weight:bold;");
                     grdBingSearch.DataBind();
                 }
-                total = searchResponse.Web.Total;
+                total = searchResponse.Web != null ? searchResponse.Web.Total : 0;
                 this.ViewState["total"] = total;
 
                 if (total != 0)
@@ -678,6 +678,7 @@ namespace MetaSearch.Search_Literature
             listItem["URL"] = url_for_save.ToString();
          
             listItem.Update();
+            web.Dispose();
 
             lblResults.Text = "Your query has been saved successfully.";
 
@@ -742,6 +743,7 @@ namespace MetaSearch.Search_Literature
                         listItem["Description"] = description;
                         listItem["Search Text"] = txtSearch.Text;
                         listItem.Update();
+                        web.Dispose();
                     }
                 }
 

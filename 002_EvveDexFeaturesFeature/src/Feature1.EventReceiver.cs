@@ -25,10 +25,10 @@ namespace EvveDex.Features.Feature
             // The cast assumes a web-scoped feature; any other scope throws InvalidCastException.
             SPWeb web = (SPWeb)properties.Feature.Parent;
             // Both the standard and custom master URLs are set to the same file so system pages
-            // and publishing pages share one layout; the path is server-relative, so it resolves
-            // from the web application root.
-            web.MasterUrl = "/_catalogs/masterpage/LorretraMaster.master";
-            web.CustomMasterUrl = "/_catalogs/masterpage/LorretraMaster.master";
+            // and publishing pages share one layout; the file is in the master page gallery of the
+            // web's site collection.
+            web.MasterUrl = web.Site.ServerRelativeUrl.TrimEnd('/') + "/_catalogs/masterpage/LorretraMaster.master";
+            web.CustomMasterUrl = web.Site.ServerRelativeUrl.TrimEnd('/') + "/_catalogs/masterpage/LorretraMaster.master";
             // Without Update the property changes are never persisted.
             web.Update();
         }

@@ -171,9 +171,9 @@ namespace CreatePersonalSite.Create_Personal_Site
                         {
                             SPWebApplication webApp = SPContext.Current.Site.WebApplication;
 
-                            // The site owner is userName, which is already stripped of domain and
-                            // provider prefixes; 1033 fixes the locale to English (US).
-                            using (SPSite newSite = webApp.Sites.Add("/my/personal/" + siteName, "MySite", null, 1033, null, userName, userName, workEmail))
+                            // The site owner is the user's login name, with userName as the owner's
+                            // name; 1033 fixes the locale to English (US).
+                            using (SPSite newSite = webApp.Sites.Add("/my/personal/" + siteName, "MySite", null, 1033, null, accountName1, userName, workEmail))
                             {
                                 SPWeb rootWeb = newSite.RootWeb;
                                 
@@ -229,10 +229,11 @@ namespace CreatePersonalSite.Create_Personal_Site
                             // Every failure in the steps above ends here, so a site that is partly
                             // provisioned can remain and siteExists will report it as existing.
                             lblMsg.Text = "Your personal site has not been created successfully, please contact your RIC administrator.";
+                            SPUtility.TransferToErrorPage(lblMsg.Text);
                         }
 
-                        // End redirects home itself, which is why the redirect after the elevated
-                        // call normally is not reached.
+                        // Reached only on success, as the error page ends the response. End redirects
+                        // home itself, which is why the redirect after the elevated call is not reached.
                         spLongOperation.End(SPContext.Current.Site.Url + "/default.aspx", SPRedirectFlags.Default, Context, "");
                     });
                     SPSecurity.RunWithElevatedPrivileges(elevatedUser);

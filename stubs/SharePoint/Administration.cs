@@ -24,9 +24,12 @@ namespace Microsoft.SharePoint.Administration
         /// <summary>The site collections' paths, without the leading slash.</summary>
         public string[] Names => this.Select(s => SPStore.SitePath(s.El).TrimStart('/')).ToArray();
 
+        /// <summary>Throws when a site collection is already at the URL's path, in any letter case.</summary>
         public SPSite Add(string siteUrl, string title, string description, uint nLCID, string webTemplate,
             string ownerLogin, string ownerName, string ownerEmail)
         {
+            if (this.Any(s => string.Equals(SPStore.SitePath(s.El), SPStore.PathOf(siteUrl).TrimEnd('/'), StringComparison.OrdinalIgnoreCase)))
+                throw new InvalidOperationException("Another site already exists at " + siteUrl);
             var site = new XElement("Site", new XAttribute("ID", Guid.NewGuid()),
                 new XAttribute("Path", SPStore.PathOf(siteUrl)),
                 new XAttribute("Title", title), new XAttribute("Owner", ownerLogin));

@@ -54,6 +54,8 @@ namespace Microsoft.SharePoint
 
         public string Url => ((string)El.Parent.Attribute("Url")).TrimEnd('/') + SPStore.SitePath(El);
 
+        public string ServerRelativeUrl => "/" + SPStore.SitePath(El).TrimStart('/');
+
         public bool AllowUnsafeUpdates { get; set; }
 
         public SPWeb RootWeb => new SPWeb(this);

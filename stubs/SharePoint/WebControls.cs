@@ -1,10 +1,22 @@
-// Stand-in for SharePoint's page helpers and its long-operation wait page.
+// Stand-in for SharePoint's page helpers, its error page and its long-operation wait page.
 using System.Web;
 using System.Web.UI;
 
 namespace Microsoft.SharePoint.Utilities
 {
     public enum SPRedirectFlags { Default }
+
+    public static class SPUtility
+    {
+        /// <summary>Shows the error page with the message in place of the rest of the response, and ends it.</summary>
+        public static void TransferToErrorPage(string message)
+        {
+            HttpResponse response = HttpContext.Current.Response;
+            response.Clear();
+            response.Write("<html><body><h1>Error</h1><p>" + HttpUtility.HtmlEncode(message) + "</p></body></html>");
+            response.End();
+        }
+    }
 }
 
 namespace Microsoft.SharePoint.WebControls

@@ -25,7 +25,7 @@ namespace Backend.Tests
             Assert.Contains("window.location.replace(\"" + Host.Url("/default.aspx") + "\")", wait);
 
             XElement site = host.Site("/my/personal/jo_smith");
-            Assert.Equal("jo.smith", (string)site.Attribute("Owner"));
+            Assert.Equal(Host.Jo, (string)site.Attribute("Owner"));
             Assert.Equal("LorreTraMyContentV8.wsp", Host.Items(site, "Solution Gallery").Single()["FileLeafRef"]);
             Assert.Single(site.Elements("Solution"));
             Assert.Equal(new[] { "jo.smith Owners", "jo.smith Members", "jo.smith Visitors" }, site.Elements("Group").Select(g => (string)g.Attribute("Name")));
@@ -33,6 +33,22 @@ namespace Backend.Tests
             Assert.Contains(site.Elements("RoleAssignment"), r => (string)r.Attribute("Member") == "All Authenticated Users" && (string)r.Attribute("Role") == "Read");
             Assert.Equal("/my/personal/jo_smith", XDocument.Load(host.ContentFile).Root.Elements("Profile")
                 .Single(p => (string)p.Attribute("Account") == @"corp\jo.smith").Element("Property").Value);
+        }
+
+        [Fact]
+        public void Shows_the_error_instead_of_going_home_when_the_site_cant_be_created()
+        {
+            const string kim = @"0#.w|corp\kim.lee";
+            host.AddSite("/my/personal/Kim_Lee", "Kim.Lee");
+
+            string page = host.Get("/CreatePersonalSite.aspx", kim);
+            string reply = host.Post("/CreatePersonalSite.aspx", page, new Dictionary<string, string>
+            {
+                ["Part$ctl00$imgBtnCreateSite.x"] = "5",
+                ["Part$ctl00$imgBtnCreateSite.y"] = "5",
+            }, user: kim);
+            Assert.Contains("Your personal site has not been created successfully, please contact your RIC administrator.", reply);
+            Assert.DoesNotContain("window.location.replace", reply);
         }
 
         [Fact]

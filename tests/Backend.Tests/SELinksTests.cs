@@ -62,8 +62,8 @@ namespace Backend.Tests
             host.Run("admin", "activate", "002_EvveDexFeaturesFeature/src/Feature.xml", "/projects/alpha");
 
             XElement web = host.Site("/projects/alpha");
-            Assert.Equal("/_catalogs/masterpage/LorretraMaster.master", (string)web.Attribute("MasterUrl"));
-            Assert.Equal("/_catalogs/masterpage/LorretraMaster.master", (string)web.Attribute("CustomMasterUrl"));
+            Assert.Equal("/projects/alpha/_catalogs/masterpage/LorretraMaster.master", (string)web.Attribute("MasterUrl"));
+            Assert.Equal("/projects/alpha/_catalogs/masterpage/LorretraMaster.master", (string)web.Attribute("CustomMasterUrl"));
         }
     }
 }
