@@ -28,10 +28,11 @@ namespace Microsoft.SharePoint.Administration
         public SPSite Add(string siteUrl, string title, string description, uint nLCID, string webTemplate,
             string ownerLogin, string ownerName, string ownerEmail)
         {
-            if (this.Any(s => string.Equals(SPStore.SitePath(s.El), SPStore.PathOf(siteUrl).TrimEnd('/'), StringComparison.OrdinalIgnoreCase)))
+            string path = SPStore.PathOf(siteUrl);
+            if (this.Any(s => string.Equals(SPStore.SitePath(s.El), path.TrimEnd('/'), StringComparison.OrdinalIgnoreCase)))
                 throw new InvalidOperationException("Another site already exists at " + siteUrl);
             var site = new XElement("Site", new XAttribute("ID", Guid.NewGuid()),
-                new XAttribute("Path", SPStore.PathOf(siteUrl)),
+                new XAttribute("Path", path),
                 new XAttribute("Title", title), new XAttribute("Owner", ownerLogin));
             farm.Add(site);
             SPStore.Save(farm);
