@@ -67,7 +67,7 @@ namespace MetaSearch.Search_Literature
 
                     if (Request.QueryString["key1"] != "" && Request.QueryString["key1"] != null)
                     {
-                        txtSearch.Text = Request.QueryString["key1"].ToString();
+                        txtSearch.Text = Request.QueryString["key1"];
                         lblResults.Text = string.Empty;
                         lblPageText.Text = string.Empty;
                         this.ViewState["offset"] = 0;
@@ -76,17 +76,17 @@ namespace MetaSearch.Search_Literature
 
                         if (Request.QueryString["key2"] != "" && Request.QueryString["key2"] != null)
                         {
-                            this.ViewState["CurrentSearch"] = Request.QueryString["key2"].ToString();
+                            this.ViewState["CurrentSearch"] = Request.QueryString["key2"];
                         }
                         if (Request.QueryString["key3"] != "" && Request.QueryString["key3"] != null)
                         {
-                            chkSearchSources.Items[0].Selected = Convert.ToBoolean(Request.QueryString["key3"].ToString());
+                            chkSearchSources.Items[0].Selected = Convert.ToBoolean(Request.QueryString["key3"]);
                             if (chkSearchSources.Items[0].Selected == true)
                                 lnkBingSearch.Visible = true;
                         }
                         if (Request.QueryString["key4"] != "" && Request.QueryString["key4"] != null)
                         {
-                            chkSearchSources.Items[1].Selected = Convert.ToBoolean(Request.QueryString["key4"].ToString());
+                            chkSearchSources.Items[1].Selected = Convert.ToBoolean(Request.QueryString["key4"]);
                             if (chkSearchSources.Items[1].Selected == true)
                                 lnkUKPMCSearch.Visible = true;
                         }
@@ -341,25 +341,22 @@ namespace MetaSearch.Search_Literature
                 uint tot = 0;
 
 
-                var getTotalRecords = xdoc.Descendants("channel").Select(item => new Feeds()
+                var channels = xdoc.Descendants("channel").Select(item => new Feeds()
                 {
                     totalrecords = Convert.ToUInt32(item.Element(opensearchSpace + "totalResults").Value),
                     itemsperpage = Convert.ToUInt32(item.Element(opensearchSpace + "itemsPerPage").Value)
                 });
 
-                List<Feeds> feeds = new List<Feeds>();
-                feeds = getTotalRecords.ToList();
+                List<Feeds> feeds = channels.ToList();
 
-                foreach (Feeds items in feeds)
+                foreach (Feeds item in feeds)
                 {
-                    Feeds item = items;
-
                     tot = item.totalrecords;
                     
                     this.ViewState["itemsperpage"] = item.itemsperpage;
 
                 }
-                var getdata = xdoc.Descendants("item").Select(item => new Feeds()
+                var articles = xdoc.Descendants("item").Select(item => new Feeds()
                 {
 
                     title = item.Element("title").Value,
@@ -368,8 +365,7 @@ namespace MetaSearch.Search_Literature
                     author = (item.Element("author") != null?item.Element("author").Value:string.Empty)
                 });
 
-                List<Feeds> getfeeds = new List<Feeds>();
-                getfeeds = getdata.ToList();
+                List<Feeds> articleFeeds = articles.ToList();
 
                 DataTable dt = new DataTable();
                 dt.Columns.Add("Title", typeof(string));
@@ -378,15 +374,13 @@ namespace MetaSearch.Search_Literature
                 dt.Columns.Add("Author", typeof(string));
 
 
-                foreach (Feeds items in getfeeds)
+                foreach (Feeds item in articleFeeds)
                 {
-                    Feeds item = items;
-
                     DataRow dr = dt.NewRow();
-                    dr["Title"] = item.title.ToString();
-                    dr["Description"] = item.description.ToString().Trim();
-                    dr["Link"] = item.link.ToString();
-                    dr["Author"] = item.author.ToString();
+                    dr["Title"] = item.title;
+                    dr["Description"] = item.description.Trim();
+                    dr["Link"] = item.link;
+                    dr["Author"] = item.author;
 
                     dt.Rows.Add(dr);
                 }
@@ -633,24 +627,22 @@ namespace MetaSearch.Search_Literature
 
         protected void btnSave_Click(object sender, EventArgs e)
         {
-            string query_string;
+            string pageUrl;
             try
             {
-                string[] str = Request.Url.ToString().Split('?');
+                string[] urlParts = Request.Url.ToString().Split('?');
 
-                query_string = str[0].ToString();
-                if(query_string == null)
+                pageUrl = urlParts[0];
+                if(pageUrl == null)
                 {
-                    query_string = Request.Url.ToString();
+                    pageUrl = Request.Url.ToString();
                 }
             }
-            catch(Exception Err)
+            catch(Exception)
             {
-                query_string = Request.Url.ToString();
+                pageUrl = Request.Url.ToString();
             }
             string key3, key4;
-            key3 = string.Empty;
-            key4 = string.Empty;
            
             string txt = txtSearch.Text;
             txt = HttpUtility.UrlEncode(txt);
@@ -664,18 +656,17 @@ namespace MetaSearch.Search_Literature
             else
                 key4 = "&key4=false";
 
-            string url_for_save = query_string + "?key1=" + txt + "&key2=" + ViewState["CurrentSearch"].ToString() + key3 + key4;
+            string url_for_save = pageUrl + "?key1=" + txt + "&key2=" + ViewState["CurrentSearch"].ToString() + key3 + key4;
 
             SPSite site = SPContext.Current.Site;
             SPWeb web = site.OpenWeb();
-            SPUser user = web.CurrentUser;
             web.AllowUnsafeUpdates = true;
             SPList list = web.Lists["Saved Queries"];
             SPListItem listItem = list.Items.Add();
 
             listItem["Title"] = txtSearch.Text;
             listItem["Query Description"] = txtQueryDesc.Text;
-            listItem["URL"] = url_for_save.ToString();
+            listItem["URL"] = url_for_save;
          
             listItem.Update();
             web.Dispose();
@@ -733,7 +724,6 @@ namespace MetaSearch.Search_Literature
 
                         SPSite site = SPContext.Current.Site;
                         SPWeb web = site.OpenWeb();
-                        SPUser user = web.CurrentUser;
                         web.AllowUnsafeUpdates = true;
                         SPList list = web.Lists["Bookmarks"];
                         SPListItem listItem = list.Items.Add();
