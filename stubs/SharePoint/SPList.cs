@@ -146,8 +146,6 @@ namespace Microsoft.SharePoint
 
         public bool ContainsField(string strName) => Find(strName) != null;
 
-        public SPField GetField(string strName) => this[strName];
-
         public string Add(string strDisplayName, SPFieldType type, bool bRequired) =>
             Append(new XElement("Field", new XAttribute("Type", type), new XAttribute("Name", strDisplayName),
                 new XAttribute("DisplayName", strDisplayName), new XAttribute("Required", bRequired ? "TRUE" : "FALSE")));

@@ -18,8 +18,8 @@ namespace SELinks.SELinksEventAddGroup
 
 
                     SPListItem listItem = properties.ListItem;
-                    string categ = listItem["Group"] as string;
-                    Boolean flag = true;
+                    string group = listItem["Group"] as string;
+                    Boolean isNewGroup = true;
                     SPSecurity.RunWithElevatedPrivileges(delegate()
                     {
                         using (SPSite site = new SPSite(properties.SiteId))
@@ -27,20 +27,19 @@ namespace SELinks.SELinksEventAddGroup
                             SPWeb web = site.OpenWeb(properties.RelativeWebUrl);
                             web.AllowUnsafeUpdates = true;
 
-                            SPList List = web.Lists["Site Links"];
+                            SPList linksList = web.Lists["Site Links"];
 
-                            SPFieldChoice choice = (SPFieldChoice)List.Fields["Group"];
+                            SPFieldChoice groupField = (SPFieldChoice)linksList.Fields["Group"];
 
-                            foreach (Object o in choice.Choices)
+                            foreach (string choice in groupField.Choices)
                             {
-                                String choice_item = (string)o;
-                                if (choice_item.ToLower() == categ.ToLower())
-                                    flag = false;
+                                if (choice.ToLower() == group.ToLower())
+                                    isNewGroup = false;
                             }
-                            if (flag)
+                            if (isNewGroup)
                             {
-                                choice.Choices.Add(categ);
-                                choice.Update();
+                                groupField.Choices.Add(group);
+                                groupField.Update();
                             }
                             web.Dispose();
                         }
@@ -49,9 +48,8 @@ namespace SELinks.SELinksEventAddGroup
                 }
 
             }
-            catch(Exception e)
+            catch(Exception)
             {
-                String error = e.Message;
             }
             base.ItemAdded(properties);
         }

@@ -16,7 +16,6 @@ namespace SELinks.SE_Links
 {
     public partial class SE_LinksUserControl : UserControl
     {
-        SharepointManager objSharepointManager = new SharepointManager();
         protected void Page_Load(object sender, EventArgs e)
         {
 
@@ -37,14 +36,14 @@ namespace SELinks.SE_Links
             try
             {
 
-                bool imagesExists;
+                bool linksListExists;
                 SPWeb web = SharepointManager.GetCurrentWeb();
-                imagesExists = SharepointManager.ListExists(web, "Site Links");
-                if (!imagesExists)
+                linksListExists = SharepointManager.ListExists(web, "Site Links");
+                if (!linksListExists)
                 {
                   
 
-                    Guid IdlistTask = SharepointManager.CreateNewList("Site Links", "Site Links List", SPListTemplateType.GenericList);
+                    SharepointManager.CreateNewList("Site Links", "Site Links List", SPListTemplateType.GenericList);
 
 
                 }
@@ -54,23 +53,22 @@ namespace SELinks.SE_Links
                     using (SPWeb thisweb = site.OpenWeb())
                     {
                         thisweb.AllowUnsafeUpdates = true;
-                        SPList tasklist = thisweb.Lists["Site Links"];
-                        tasklist.OnQuickLaunch = true;
-                        bool groupField = tasklist.Fields.ContainsField("Group");
-                        if (tasklist != null && !groupField)
+                        SPList linksList = thisweb.Lists["Site Links"];
+                        linksList.OnQuickLaunch = true;
+                        bool groupFieldExists = linksList.Fields.ContainsField("Group");
+                        if (linksList != null && !groupFieldExists)
                         {
 
                             //Add a new Field as XML
-                            SPField titleField = tasklist.Fields.GetField("Title");
                             string strSPfieldChoice = "<Field Type='Choice' DisplayName='Group' Name='Group' Format='Dropdown' Required='TRUE' FillInChoice='TRUE'><CHOICES>" +
                                                   "<CHOICE>General Resources</CHOICE><CHOICE>Research Services</CHOICE></CHOICES>" +
                                                   "<Default>General Resources</Default>" + "</Field>";
-                            tasklist.Fields.AddFieldAsXml(strSPfieldChoice, true, SPAddFieldOptions.Default);
+                            linksList.Fields.AddFieldAsXml(strSPfieldChoice, true, SPAddFieldOptions.Default);
 
-                            tasklist.Fields.Add("URL", SPFieldType.URL, true);
-                            tasklist.Update();
+                            linksList.Fields.Add("URL", SPFieldType.URL, true);
+                            linksList.Update();
                             //Modify the default view
-                            SPView thisView = tasklist.DefaultView;
+                            SPView thisView = linksList.DefaultView;
 
                             thisView.ViewFields.Add("Title");
                             thisView.ViewFields.Add("URL");
@@ -90,7 +88,7 @@ namespace SELinks.SE_Links
 
                 
             }
-            catch (Exception ex)
+            catch (Exception)
             {}
            
         }
@@ -106,12 +104,12 @@ namespace SELinks.SE_Links
                 {
                     using (SPWeb web = sitecoll.OpenWeb())
                     {
-                        SPList tasklist = web.Lists["Site Links"];
+                        SPList linksList = web.Lists["Site Links"];
                         SPListItemCollection listitems;
                     
                         SPQuery query = new SPQuery();
                         query.Query = "<OrderBy><FieldRef Name=\"Created\" Ascending=\"FALSE\"></FieldRef></OrderBy>";
-                        listitems = tasklist.GetItems(query);
+                        listitems = linksList.GetItems(query);
                         newdt.Columns.Add("Id", typeof(String));
                         newdt.Columns.Add("Group", typeof(String));
                         newdt.Columns.Add("Title", typeof(String));
@@ -154,8 +152,7 @@ namespace SELinks.SE_Links
         }
         private void PopulateTreeViewControlLink()
         {
-            DataTable dt = new DataTable();
-            dt = Getlinks();
+            DataTable dt = Getlinks();
            
 
             if (dt.Rows.Count > 0)
@@ -165,49 +162,46 @@ namespace SELinks.SE_Links
                     dt.PrimaryKey = new DataColumn[] { dt.Columns["Id"] };
 
 
-                    ArrayList module = new ArrayList();
-                    ArrayList DistMod = new ArrayList();
+                    ArrayList groups = new ArrayList();
+                    ArrayList distinctGroups = new ArrayList();
 
                     // Create categories list
-                    String categ;
+                    String group;
                     foreach (DataRow row in dt.Rows)
                     {
-                        categ = string.Empty;
-                        categ = row.ItemArray[1].ToString();
-                        module.Add(categ);
+                        group = row.ItemArray[1].ToString();
+                        groups.Add(group);
                     }
                     // Remove duplicate categories
-                    foreach (object item in module)
+                    foreach (object item in groups)
                     {
-                        categ = (string)item;
-                        if (!DistMod.Contains(categ))
+                        group = (string)item;
+                        if (!distinctGroups.Contains(group))
                         {
-                            DistMod.Add(categ);
+                            distinctGroups.Add(group);
                         }
                     }
 
                     //Create tree nodes - categories with links
                     
-                    foreach (object item in DistMod)
+                    foreach (object item in distinctGroups)
                     {
-                        categ = (string)item;
-                        TreeNode parent = new TreeNode(categ);
+                        group = (string)item;
+                        TreeNode parent = new TreeNode(group);
                         parent.SelectAction = TreeNodeSelectAction.None;
                        
                         tvMyLinks.Nodes.Add(parent);
 
-                        DataTable dtnode = new DataTable();
-                      
                         ArrayList distinctRows = new ArrayList();
                         foreach (DataRow row in dt.Rows)
                         {
 
-                            if (row["Group"].ToString().ToLower() == categ.ToLower())
+                            if (row["Group"].ToString().ToLower() == group.ToLower())
                             {
                               
 
-                                    string checkTitle0 = row["Title"].ToString().ToLower() + row["LinkUrl"].ToString().ToLower();
-                                    if (!distinctRows.Contains(checkTitle0))
+                                    string titleAndUrl = row["Title"].ToString().ToLower() + row["LinkUrl"].ToString().ToLower();
+                                    if (!distinctRows.Contains(titleAndUrl))
                                     {
                                         TreeNode child = new TreeNode(row["Title"].ToString());
                                         child.SelectAction = TreeNodeSelectAction.Select;
@@ -220,7 +214,7 @@ namespace SELinks.SE_Links
 
                                         parent.ChildNodes.Add(child);
                                     }
-                                    distinctRows.Add(checkTitle0);
+                                    distinctRows.Add(titleAndUrl);
 
                               
                             }
@@ -266,7 +260,7 @@ namespace SELinks.SE_Links
             SPSite site = SPContext.Current.Site;
             SPWeb web = site.OpenWeb();
 
-            SPList tasklist = web.Lists["Site Links"];
+            SPList linksList = web.Lists["Site Links"];
 
 
             
