@@ -37,10 +37,10 @@ namespace Disclaimer.Disclaimer
                     {                   
                         string attachmentPath = item.Attachments.UrlPrefix + attachmentName;
                         string extension = Path.GetExtension(attachmentName);
-                        if (extension.ToString().ToLower() == ".txt")
+                        if (extension.ToLower() == ".txt")
                         {
-                            SPFile attachments = web.GetFile(attachmentPath);
-                            Stream stream = attachments.OpenBinaryStream();
+                            SPFile file = web.GetFile(attachmentPath);
+                            Stream stream = file.OpenBinaryStream();
                             StreamReader reader = new StreamReader(stream);
                             string fileContent = reader.ReadToEnd();
                             reader.Close();
@@ -48,7 +48,7 @@ namespace Disclaimer.Disclaimer
                             //To Read carriage return from Txt file
                             AllFileContent += HttpUtility.HtmlEncode(fileContent).Replace("\r\n", "<br/>");
                             //Assigned to require div to display on document preview 
-                            divPageContent.InnerHtml = AllFileContent.ToString();
+                            divPageContent.InnerHtml = AllFileContent;
                         }
                         else
                         {
@@ -68,14 +68,14 @@ namespace Disclaimer.Disclaimer
         {
             try
             {
-                bool isList;
+                bool listExists;
                 SPWeb oWeb = global::Disclaimer.Layouts.Disclaimer.SharepointManager.GetCurrentWeb();
-                isList = global::Disclaimer.Layouts.Disclaimer.SharepointManager.ListExists(oWeb, strList);
+                listExists = global::Disclaimer.Layouts.Disclaimer.SharepointManager.ListExists(oWeb, strList);
                 oWeb.Close();
                 // The new list's ID is not used; the list is looked up again by title below.
-                if (!isList)
+                if (!listExists)
                 {
-                    Guid guidList = global::Disclaimer.Layouts.Disclaimer.SharepointManager.CreateNewList(strList, strList, SPListTemplateType.GenericList);
+                    global::Disclaimer.Layouts.Disclaimer.SharepointManager.CreateNewList(strList, strList, SPListTemplateType.GenericList);
                 }
                 using (SPSite siteEditList = new SPSite(SPContext.Current.Web.Url))
                 {

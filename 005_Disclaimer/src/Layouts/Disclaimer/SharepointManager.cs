@@ -70,17 +70,17 @@ namespace Disclaimer.Layouts.Disclaimer
 
         public static SPListItem GetListItem(int itemId, string listName)
         {
-            SPList oSite = SharepointManager.GetList(listName);
+            SPList list = SharepointManager.GetList(listName);
 
-            if (oSite != null)
-                return oSite.Items.GetItemById(itemId);
+            if (list != null)
+                return list.Items.GetItemById(itemId);
             else
                 return null;
         }
 
         public static void UpdateItem(SPListItem listItem, string listName)
         {
-            SPList oSite = SharepointManager.GetList(listName);
+            SPList list = SharepointManager.GetList(listName);
         }
 
         public static bool ListExists(SPWeb web, string listName)
