@@ -11,50 +11,46 @@ namespace RDS.ResearchDataStore
 {
     public class ResearchDataStoreUserControl : UserControl
     {
-        private string[] arryUrlCurrent;
+        private string[] siteUrlParts;
         protected HyperLink hlkUrl;
         protected void Page_Load(object sender, EventArgs e)
         {
-            GetProjectUsers();
+            ShowResearchDataStoreLink();
         }
 
-        public void GetProjectUsers()
+        public void ShowResearchDataStoreLink()
         {
 
-            string strPeopleCollection = string.Empty;
             string strDomainName = string.Empty;
             string strUserAccount = string.Empty;
             try
             {
 
                 SPWeb currentWeb = SPContext.Current.Web;
-                strUserAccount = currentWeb.CurrentUser.LoginName.ToString();
-                if (strUserAccount.ToString().Contains("|"))
+                strUserAccount = currentWeb.CurrentUser.LoginName;
+                if (strUserAccount.Contains("|"))
                 {
-                    strDomainName = strUserAccount.ToString().Substring(strUserAccount.LastIndexOf('|'));
-                    strUserAccount = strDomainName.Trim('|').Trim().ToString();
+                    strDomainName = strUserAccount.Substring(strUserAccount.LastIndexOf('|'));
+                    strUserAccount = strDomainName.Trim('|').Trim();
                 }
-                if (strUserAccount.ToString().Contains(@"\")) //ad users
+                if (strUserAccount.Contains(@"\")) //ad users
                 {
-                    strDomainName = strUserAccount.ToString().Substring(strUserAccount.LastIndexOf('\\'));
-                    strUserAccount = strDomainName.Trim('\\').ToString();
+                    strDomainName = strUserAccount.Substring(strUserAccount.LastIndexOf('\\'));
+                    strUserAccount = strDomainName.Trim('\\');
                 }
 
                 StringBuilder sb = new StringBuilder();
-                var strSiteFolderUrl = string.Empty;
-                var currentWebApp = SPContext.Current.Site.WebApplication;
                 var strMachineName = System.Environment.MachineName;
                 SPSite site = SPContext.Current.Site;
                 string strCurrentSiteColUrl = site.Url;
-                arryUrlCurrent = strCurrentSiteColUrl.Split('/');
+                siteUrlParts = strCurrentSiteColUrl.Split('/');
                 // Segments from index 4 on are joined with no separator, so "sites/a/b" gives
                 // "ab". A root site collection has fewer than five parts and yields an empty
                 // string.
-                for (int i = 4; i < arryUrlCurrent.Length; i++)
+                for (int i = 4; i < siteUrlParts.Length; i++)
                 {
-                    sb.Append(arryUrlCurrent[i].ToString());
+                    sb.Append(siteUrlParts[i]);
                 }
-                strSiteFolderUrl = sb.Length > 0 ? sb.ToString().Substring(1, sb.Length - 1) : string.Empty;
                 // The folder path depends on the name of the server that renders the page, so each
                 // server points at its own folder. The displayed text uses backslashes and the
                 // link uses forward slashes.
