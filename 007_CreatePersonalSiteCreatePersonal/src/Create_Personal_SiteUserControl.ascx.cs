@@ -19,13 +19,13 @@ namespace CreatePersonalSite.Create_Personal_Site
         /// Filled by FindUserInfo, which siteExists calls; fullName holds the raw identity name, so
         /// the "System Account" check only matches when the identity name is exactly that text.
         /// </summary>
-        string siteName, workEmail, fullName, userName, accountName, accountName1, siteUrl;
+        string siteName, workEmail, fullName, userName, accountName, loginName, siteUrl;
         protected void Page_Load(object sender, EventArgs e)
         {
             if (!IsPostBack)
             {
                 // Both branches send the user home instead of showing the create button: when
-                // their site already exists, or when the identity name is "System Account".
+                // their site already IsExist, or when the identity name is "System Account".
                 if (siteExists() || fullName == "System Account")
                 {
                     // Passing false skips ending the response, so the rest of the page lifecycle
@@ -81,8 +81,7 @@ namespace CreatePersonalSite.Create_Personal_Site
         {
             SPWeb spWeb = SPControl.GetContextWeb(Context);
             SPUser spUser = spWeb.CurrentUser;
-            string sss = Context.User.Identity.Name;
-            accountName1 = spUser.LoginName;
+            loginName = spUser.LoginName;
             userName = Context.User.Identity.Name;
             accountName = Context.User.Identity.Name;
             fullName = Context.User.Identity.Name;
@@ -90,10 +89,10 @@ namespace CreatePersonalSite.Create_Personal_Site
             
             // For "f|sqlmember|" names, everything up to the last '|' is dropped; for example
             // "i:0#.f|sqlmember|jo.smith" gives "jo.smith".
-            if (userName.ToString().Contains("f|sqlmember|"))//for SQL membership providers
+            if (userName.Contains("f|sqlmember|"))//for SQL membership providers
             {
-                string strUser = userName.ToString().Substring(userName.ToString().LastIndexOf('|'));
-                userName = strUser.Trim('|').Trim().ToString();
+                string strUser = userName.Substring(userName.LastIndexOf('|'));
+                userName = strUser.Trim('|').Trim();
             }
             int pos = userName.IndexOf("\\");
             if (pos > 0) userName = userName.Substring(pos + 1);
@@ -104,10 +103,10 @@ namespace CreatePersonalSite.Create_Personal_Site
 
             // accountName gets the same last-'|' trim for claims prefixes, giving the bare login
             // that GetUserProfile receives.
-            if (accountName.ToString().Contains("f|sqlmember|") || accountName.ToString().Contains("0#.w|") || accountName.ToString().Contains("i:0#.w|"))//for SQL membership providers
+            if (accountName.Contains("f|sqlmember|") || accountName.Contains("0#.w|") || accountName.Contains("i:0#.w|"))//for SQL membership providers
             {
-                string strUser = accountName.ToString().Substring(accountName.ToString().LastIndexOf('|'));
-                accountName = strUser.Trim('|').Trim().ToString();
+                string strUser = accountName.Substring(accountName.LastIndexOf('|'));
+                accountName = strUser.Trim('|').Trim();
             }
         }
 
@@ -173,7 +172,7 @@ namespace CreatePersonalSite.Create_Personal_Site
 
                             // The site owner is the user's login name, with userName as the owner's
                             // name; 1033 fixes the locale to English (US).
-                            using (SPSite newSite = webApp.Sites.Add("/my/personal/" + siteName, "MySite", null, 1033, null, accountName1, userName, workEmail))
+                            using (SPSite newSite = webApp.Sites.Add("/my/personal/" + siteName, "MySite", null, 1033, null, loginName, userName, workEmail))
                             {
                                 SPWeb rootWeb = newSite.RootWeb;
                                 
@@ -218,13 +217,13 @@ namespace CreatePersonalSite.Create_Personal_Site
                                 }
 
                                 //Add users to groups
-                                rootWeb.CreateDefaultAssociatedGroups(accountName1, accountName1, userName);
+                                rootWeb.CreateDefaultAssociatedGroups(loginName, loginName, userName);
 
                                 GrantPermissions(rootWeb);
                             }
 
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             // Every failure in the steps above ends here, so a site that is partly
                             // provisioned can remain and siteExists will report it as existing.
@@ -254,7 +253,7 @@ namespace CreatePersonalSite.Create_Personal_Site
                 roleassignment.RoleDefinitionBindings.Add(roledefinition);
                 web.RoleAssignments.Add(roleassignment);
             }
-            catch { /* Don't really mind if it errors; it usually just means it already exists. */ }
+            catch { /* Don't really mind if it errors; it usually just means it already IsExist. */ }
         }
     }
 }
