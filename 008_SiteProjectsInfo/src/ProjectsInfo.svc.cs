@@ -63,15 +63,13 @@ namespace SiteProjectsInfo
                         {
                             using (SPWeb projectWeb = projectSite.OpenWeb())
                             {
-                                SPGroupCollection coll = projectWeb.Groups;
-                                int groupID = 0;
+                                SPGroupCollection groups = projectWeb.Groups;
                                 
-                                foreach (SPGroup group in coll )
+                                foreach (SPGroup group in groups)
                                 {
                                     string groupName = group.Name;
                                     if (groupName.IndexOf("Owners") > 0)
                                     {
-                                        groupID = group.ID;
                                         foreach (SPUser user in group.Users)
                                         {
                                             XmlElement ownerchildNode = XD.CreateElement("Owner");
@@ -85,7 +83,6 @@ namespace SiteProjectsInfo
                                     }
                                     if (groupName.IndexOf("Members") > 0)
                                     {
-                                        groupID = group.ID;
                                         foreach (SPUser user in group.Users)
                                         {
                                             XmlElement contributorchildNode = XD.CreateElement("Contributor");
@@ -98,7 +95,6 @@ namespace SiteProjectsInfo
                                     }
                                     if (groupName.IndexOf("Visitors") > 0)
                                     {
-                                        groupID = group.ID;
                                         foreach (SPUser user in group.Users)
                                         {
                                             XmlElement visitorchildNode = XD.CreateElement("Visitor");

@@ -34,12 +34,9 @@ namespace Microsoft.SharePoint
     {
         internal SPGroup(XElement element)
         {
-            ID = (int?)element.Attribute("ID") ?? 0;
             Name = (string)element.Attribute("Name");
             Users = new SPUserCollection(element.Elements("User"));
         }
-
-        public int ID { get; private set; }
 
         public string Name { get; private set; }
 
