@@ -25,7 +25,7 @@ namespace CreatePersonalSite.Create_Personal_Site
             if (!IsPostBack)
             {
                 // Both branches send the user home instead of showing the create button: when
-                // their site already IsExist, or when the identity name is "System Account".
+                // their site already exists, or when the identity name is "System Account".
                 if (siteExists() || fullName == "System Account")
                 {
                     // Passing false skips ending the response, so the rest of the page lifecycle
@@ -253,7 +253,7 @@ namespace CreatePersonalSite.Create_Personal_Site
                 roleassignment.RoleDefinitionBindings.Add(roledefinition);
                 web.RoleAssignments.Add(roleassignment);
             }
-            catch { /* Don't really mind if it errors; it usually just means it already IsExist. */ }
+            catch { /* Don't really mind if it errors; it usually just means it already exists. */ }
         }
     }
 }
