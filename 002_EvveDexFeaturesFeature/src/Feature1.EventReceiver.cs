@@ -27,8 +27,9 @@ namespace EvveDex.Features.Feature
             // Both the standard and custom master URLs are set to the same file so system pages
             // and publishing pages share one layout; the file is in the master page gallery of the
             // web's site collection.
-            web.MasterUrl = web.Site.ServerRelativeUrl.TrimEnd('/') + "/_catalogs/masterpage/LorretraMaster.master";
-            web.CustomMasterUrl = web.Site.ServerRelativeUrl.TrimEnd('/') + "/_catalogs/masterpage/LorretraMaster.master";
+            string masterUrl = web.Site.ServerRelativeUrl.TrimEnd('/') + "/_catalogs/masterpage/LorretraMaster.master";
+            web.MasterUrl = masterUrl;
+            web.CustomMasterUrl = masterUrl;
             // Without Update the property changes are never persisted.
             web.Update();
         }
